@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfRelease : MonoBehaviour {
+	void Awake () {
+        if (!Debug.isDebugBuild) {
+            Destroy(gameObject);
+        }
+	}
+}

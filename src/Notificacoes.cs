@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Notificacoes : MonoBehaviour{
+	public Notificacoes(){ }
+
+	void Start () {
+
+	}
+	void Awake()
+	{
+	}
+
+	void Update () {
+	}
+
+}

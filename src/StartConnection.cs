@@ -1,0 +1,10 @@
+using UnityEngine;
+using GoogleMobileAds.Api;
+public class StartConnection : MonoBehaviour {
+    void Start () {
+    }
+	
+	
+	void Update () {
+	}
+}
