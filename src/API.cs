@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Text;
-using Facebook.Unity;
 using System.Linq;
 
 public class API : APIBase

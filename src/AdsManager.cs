@@ -2,14 +2,6 @@ using UnityEngine;
 using GoogleMobileAds.Api;
 using System;
 
-[System.Serializable]
-public class AdsConfig
-{
-	public string BannerId;
-	public string InterstitialId;
-	public string RewardedId;
-}
-
 public class AdsManager : MonoBehaviour {
 
 	public static AdsManager Instance;

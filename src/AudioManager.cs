@@ -40,7 +40,7 @@ public class AudioManager : MonoBehaviour {
     //System sound is muted?
     public bool IsSystemSoundMuted {
         get { return PlayerPrefs.GetInt("system_sounds") == 0; }
-        set { PlayerPrefs.SetInt("system_sounds", (value) ? 1 : 0); }
+        set { PlayerPrefs.SetInt("system_sounds", (value) ? 0 : 1); }
     }
 
     //Effects names

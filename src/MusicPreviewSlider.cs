@@ -40,6 +40,10 @@ public class MusicPreviewSlider : MonoBehaviour
         frontSource.playOnAwake = false;
 
         IsInteractable = false;
+
+        Kit kit = MainManager.Instance.CurrentKit;
+        StartCoroutine(kit.LoadMusicAsync(Kit.MusicLayer.Back, SetBackClip));
+        StartCoroutine(kit.LoadMusicAsync(Kit.MusicLayer.Front, SetFrontClip));
     }
 
     void Update()

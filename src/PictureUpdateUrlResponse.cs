@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class PictureUpdateUrlResponse
+{
+	public string signedUrl;
+	public string path;
+}

@@ -1,0 +1,9 @@
+public class RegistrationResult
+{
+	public bool imageUploaded;
+
+	public RegistrationResult(bool imageUploaded)
+	{
+		this.imageUploaded = imageUploaded;
+	}
+}
