@@ -60,6 +60,7 @@ public static class Host
         string verb = parts[0];
         string arg = parts.Length > 1 ? parts[1] : string.Empty;
         string rest = parts.Length > 2 ? parts[2] : string.Empty;
+        if (verb == "tap" || verb == "down" || verb == "up") arg = (arg + " " + rest).Trim();
         if (verb == "show") return Show();
         if (verb == "wait") { Wait(Parse(arg)); return string.Empty; }
         if (verb == "scene") { SceneManager.LoadScene(arg); Frame(); return string.Empty; }
@@ -120,12 +121,20 @@ public static class Host
     static void Describe(GameObject go, int depth, StringBuilder text)
     {
         var parts = go.GetComponents().Select(Describe).Where(s => s != null).ToList();
-        if (parts.Count > 0) text.Append(new string(' ', depth * 2) + go.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : string.Empty) + "\n");
+        if (parts.Count > 0 || depth > 0) text.Append(new string(' ', depth * 2) + go.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : string.Empty) + "\n");
         for (int i = 0; i < go.transform.childCount; i++)
         {
             var child = go.transform.GetChild(i).gameObject;
             if (child.activeSelf) Describe(child, depth + 1, text);
         }
+    }
+
+    static string Grade(PrecisionText text)
+    {
+        var color = text.precisionText.color;
+        Func<Color, bool> same = other => other.r == color.r && other.g == color.g && other.b == color.b;
+        if (text.precisionText.text.Length > 0 || text.scoreText.text.Length == 0) return null;
+        return same(text.perfectColor) ? "perfect" : same(text.missColor) ? "miss" : same(text.hitNothingColor) ? "hit nothing" : "hit";
     }
 
     static string Describe(Component c)
@@ -136,6 +145,8 @@ public static class Host
         if (c is Slider slider) return "slider " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) + (slider.interactable ? string.Empty : " (disabled)");
         if (c is Button button) return "button" + (button.interactable ? string.Empty : " (disabled)");
         if (c is Image image && !image.enabled) return "hidden";
+        if (c is PrecisionText grade) return Grade(grade);
+        if (c is ImageProgress imageProgress) return imageProgress.Progress + "/5";
         if (c is AdsManager ads && ads == AdsManager.Instance) return ads.IsBannerVisible ? "ad banner shown" : "ad banner hidden";
         if (c is PadsManager pads) return string.Format("score {0}, perfect {1}, hit {2}, miss {3}, coins {4}", pads.Score, pads.PerfectCount, pads.HitCount, pads.MissCount, pads.CoinCount);
         if (c is LevelController level) return string.Format(CultureInfo.InvariantCulture, "time {0:0.00}s{1}{2}", level.LevelTime, level.IsPaused ? ", paused" : string.Empty, level.IsGameOver ? ", GAME OVER" : string.Empty);

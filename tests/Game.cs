@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -63,31 +61,10 @@ public static class Game
         return go;
     }
 
-    // A .kit bundle: "json" text and silent WAV layers of the given length.
+    // A .kit bundle as the kit storage builds it.
     public static void WriteBundle(string path, string json, float seconds)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
-        {
-            Write(zip, "json", Encoding.UTF8.GetBytes(json));
-            Write(zip, "back", Wav(seconds));
-            Write(zip, "front", Wav(seconds));
-        }
-    }
-
-    static void Write(ZipArchive zip, string name, byte[] data)
-    {
-        using (var stream = zip.CreateEntry(name).Open()) stream.Write(data, 0, data.Length);
-    }
-
-    static byte[] Wav(float seconds)
-    {
-        int rate = 8000, size = (int)(rate * seconds);
-        var stream = new MemoryStream();
-        var w = new BinaryWriter(stream);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + size); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate); w.Write((short)1); w.Write((short)8);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(size); w.Write(new byte[size]);
-        return stream.ToArray();
+        File.WriteAllBytes(path, BackendServer.Bundle(json, seconds));
     }
 }
