@@ -216,7 +216,7 @@ public static class Scenes
 
         var coins = Add<HorizontalLayoutGroup>("GetCoins", scroll.content).transform;
         CoinsCard(coins, "CoinsPack", "app_get_coins_pack", 50, 0, IAPManager.BUY_50_COINS, c => c.BuyCoins);
-        CoinsCard(coins, "RateGame", "app_get_coins_rate", 20, 86400, null, c => c.RateGame);
+        CoinsCard(coins, "RateGame", "app_get_coins_rate", 20, 1800, null, c => c.RateGame);
         CoinsCard(coins, "RewardedVideo", "app_get_coins_video", 10, 300, null, c => c.WatchRewardedAd);
         CoinsCard(coins, "Subscription", "app_get_coins_subscription", 0, 0, null, c => c.NavigateToSubscription);
         BackButton(canvas);

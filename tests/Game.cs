@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +18,7 @@ public static class Game
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", null);
         Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
         if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         Directory.CreateDirectory(DataDir);
         PlayerPrefs.DeleteAll();
@@ -25,6 +28,18 @@ public static class Game
     {
         Reset();
         Host.Boot();
+    }
+
+    // The backend stand-in, fresh, on a free loopback port; the game's requests go to it.
+    public static HttpListener StartServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var server = BackendServer.Start(port);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+        return server;
     }
 
     public static void Frames(int count)

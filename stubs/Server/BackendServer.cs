@@ -36,6 +36,14 @@ public static class BackendServer
     public static HttpListener Start(int listenPort)
     {
         port = listenPort;
+        lock (gate)
+        {
+            accounts.Clear();
+            tokens.Clear();
+            scores.Clear();
+            uploads.Clear();
+            generation = 1;
+        }
         revisions = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "kits.json"))).AsArray();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -181,6 +189,7 @@ public static class BackendServer
     }
 
     public static bool HasUpload(string path) { lock (gate) return uploads.ContainsKey(path.Split('/').Last()); }
+    public static int[] Scores(int kitId) { lock (gate) return scores.Where(s => s.kit == kitId).Select(s => s.score).ToArray(); }
 
     // The level: after three beats of intro, a tile each beat across the columns, and a second one half a beat later on even beats.
     static byte[] Bundle(JsonNode kit)

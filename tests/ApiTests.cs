@@ -1,0 +1,104 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+public class ApiTests
+{
+    // Runs an API coroutine on a host object until it ends.
+    class Runner : MonoBehaviour { }
+
+    static void Run(IEnumerator routine)
+    {
+        bool done = false;
+        Game.Build<Runner>().GetComponent<Runner>().StartCoroutine(Then(routine, () => done = true));
+        Game.WaitFor(() => done);
+    }
+
+    static IEnumerator Then(IEnumerator routine, System.Action action)
+    {
+        yield return routine;
+        action();
+    }
+
+    static string Login(string email, string password)
+    {
+        string token = null;
+        Run(API.LoginWithEmail(email, password, r => token = r.id));
+        return token;
+    }
+
+    [Fact]
+    public void RegisterWithAPictureUploadsItAndPutsTheEarlierTokenBack()
+    {
+        Game.Reset();
+        using var server = Game.StartServer();
+        APIBase.saveAppToken("earlier-token");
+        var picture = new Texture2D(8, 6);
+        picture.SetPixels(new Color[48]);
+
+        RegistrationResult result = null;
+        Run(API.Register("Ana", "ana@example.com", "secret", picture, r => result = r));
+
+        Assert.True(result.imageUploaded);
+        Assert.Equal("earlier-token", APIBase.getAppToken());
+        APIBase.saveAppToken(Login("ana@example.com", "secret"));
+        UserData user = null;
+        Run(API.GetUserData(u => user = u));
+        Assert.Equal("Ana", user.name);
+        Assert.True(BackendServer.HasUpload(user.imageUrl));
+    }
+
+    [Fact]
+    public void RegisteringATakenEmailFailsWith422AndWrongPasswordsWith401()
+    {
+        Game.Reset();
+        using var server = Game.StartServer();
+        Run(API.Register("Ana", "ana@example.com", "secret", null, r => { }));
+
+        APIError error = null;
+        Run(API.Register("Other", "ana@example.com", "x", null, r => { }, e => error = e));
+        Assert.Equal(422, error.statusCode);
+
+        Assert.NotNull(Login("ana@example.com", "secret"));
+        error = null;
+        Run(API.LoginWithEmail("ana@example.com", "wrong", null, e => error = e));
+        Assert.Equal(401, error.statusCode);
+    }
+
+    [Fact]
+    public void ScoresSentWhileTheServerIsDownAreSentInOrderWithTheNextOne()
+    {
+        Game.Reset();
+        using var server = Game.StartServer();
+        Run(API.Register("Ana", "ana@example.com", "secret", null, r => { }));
+        APIBase.saveAppToken(Login("ana@example.com", "secret"));
+        string url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1");
+        Run(API.SendScore(7, 100, 0.5f));
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+        Assert.Empty(BackendServer.Scores(7));
+
+        Run(API.SendScore(7, 200, 0.9f));
+        Assert.Equal(new[] { 100, 200 }, BackendServer.Scores(7));
+    }
+
+    [Fact]
+    public void RegisterScreenShowsSuccessThenUserExists()
+    {
+        Game.Boot();
+        using var server = Game.StartServer();
+        for (int i = 0; i < 2; i++)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Register");
+            Game.Frames(2);
+            Host.Command("type Name Ana");
+            Host.Command("type Email ana@example.com");
+            Host.Command("type Password secret");
+            Host.Command("tap RegisterButton");
+            Game.WaitFor(() => AlertManager.Instance.alert.activeSelf);
+            Assert.Equal(i == 0 ? "Welcome!" : "User exists", AlertManager.Instance.titleLabel.text);
+            Host.Command("tap AlertNo");
+        }
+    }
+}
