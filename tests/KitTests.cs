@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using BayatGames.SaveGameFree;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class KitTests
@@ -64,5 +66,78 @@ public class KitTests
         Assert.Equal(2, resized.width);
         Assert.Equal(new Color(0.1f, 0, 0), resized.GetPixel(0, 0));
         Assert.Equal(new Color(0.3f, 0.2f, 0), resized.GetPixel(1, 1));
+    }
+
+    static string[] SavedKits() { return KitsDataContainer.Instance.Data.Kits.Select(k => k.Id + ":" + k.MusicTitle).ToArray(); }
+
+    static void VisitKits()
+    {
+        SceneManager.LoadScene("Kits");
+        Game.Frames(2);
+        Game.WaitFor(() => Object.FindObjectsOfType<KitCard>().Length == KitsDataContainer.Instance.Data.Kits.Count && KitsDataContainer.Instance.Data.Timestamp > 0);
+        Host.Wait(0.3f);
+    }
+
+    [Fact]
+    public void CatalogueSyncDownloadsUpdatesDeletesAndSavesEncrypted()
+    {
+        Game.Boot();
+        using var server = Game.StartServer();
+        VisitKits();
+        Assert.Equal(new[] { "1:Warm Up", "2:Overtake", "3:Glow", "4:Rewind" }, SavedKits());
+        Assert.Equal(1, KitsDataContainer.Instance.Data.Timestamp);
+        var card = Object.FindObjectsOfType<KitCard>().First(c => c.kit.Id == 3);
+        Assert.Equal("PREMIUM", card.priceLabel.text);
+        Assert.True(card.premiumContainer.activeSelf && card.lockedContainer.activeSelf);
+
+        VisitKits();
+        Game.WaitFor(() => KitsDataContainer.Instance.Data.Timestamp == 2);
+        Assert.Equal(new[] { "1:Warm Up", "2:Overtake (Remix)", "3:Glow" }, SavedKits());
+        Assert.Equal(3, Object.FindObjectsOfType<KitCard>().Length);
+
+        Assert.DoesNotContain("Glow", File.ReadAllText(Path.Combine(Application.persistentDataPath, "kits.dat")));
+        KitsDataContainer.Instance.Load();
+        Assert.Equal(new[] { "1:Warm Up", "2:Overtake (Remix)", "3:Glow" }, SavedKits());
+    }
+
+    [Fact]
+    public void SavedKitsStayWhenTheServerIsDown()
+    {
+        Game.Boot();
+        KitsDataContainer.Instance.Data.Kits.Add(new Kit { Id = 5, Name = "Offline", MusicTitle = "Saved" });
+        KitsDataContainer.Instance.Data.Timestamp = 3;
+        VisitKits();
+        Assert.Equal(new[] { "5:Saved" }, SavedKits());
+        Assert.Equal("Kit Offline", Object.FindObjectOfType<KitCard>().name);
+    }
+
+    [Fact]
+    public void SelectingACardDownloadsTheKitAndOpensMusicPreviewOrShowsTheFailure()
+    {
+        Game.Boot();
+        using var server = Game.StartServer();
+        KitsDataContainer.Instance.Data.Kits.Add(new Kit { Id = 99, Name = "Ghost", Order = 9 });
+        VisitKits();
+
+        Host.Command("tap Kit Ghost");
+        Game.WaitFor(() => AlertManager.Instance.alert.activeSelf);
+        Assert.Equal("Download failed", AlertManager.Instance.titleLabel.text);
+        Assert.False(LoadingController.Instance.IsLoading);
+        Host.Command("tap AlertNo");
+
+        Host.Command("tap Kit First Steps");
+        Assert.Equal("Downloading kit...", LoadingController.Instance.canvas.text.text);
+        Game.WaitFor(() => SceneManager.GetActiveScene().name == "MusicPreview");
+        Assert.False(LoadingController.Instance.canvas.gameObject.activeSelf);
+        Assert.Equal(1, MainManager.Instance.CurrentKit.Id);
+        Assert.True(MainManager.Instance.CurrentKit.IsDownloaded);
+
+        var preview = Object.FindObjectOfType<MusicPreviewSlider>();
+        Game.WaitFor(() => preview.IsInteractable);
+        Host.Command("tap Preview");
+        Host.Wait(1, false);
+        Assert.True(preview.slider.value > 0);
+        Host.Command("tap Preview");
+        Assert.Equal(0, preview.slider.value);
     }
 }

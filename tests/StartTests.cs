@@ -10,6 +10,8 @@ public class StartTests
     public void NavigationPushesPopsAndGoesThroughTheTilesTransition()
     {
         Game.Boot();
+        SceneNavigation.Show("Menu");
+        Game.Frames(2);
         Assert.Equal("Menu", Scene);
 
         Host.Command("tap Kits");
