@@ -77,7 +77,7 @@ public class CalibrationSlider : MonoBehaviour {
     public void SetDelay(float delay) {
         this.delay = delay;
         UpdateSlider();
-        PlayerPrefs.SetFloat("calibration", delay);
+        PlayerPrefs.SetFloat("calibration", this.delay);
         LevelController.Instance.RecalculateMusicDelay();
     }
 
