@@ -22,6 +22,15 @@ public static class Game
         if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         Directory.CreateDirectory(DataDir);
         PlayerPrefs.DeleteAll();
+        typeof(IAPManager).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    // A new start of the game on the same device: saved data stays.
+    public static void Restart()
+    {
+        Engine.Reset();
+        typeof(IAPManager).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Host.Boot();
     }
 
     public static void Boot()

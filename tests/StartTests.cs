@@ -68,8 +68,7 @@ public class StartTests
         Assert.True(audio.IsPlaying(AudioManager.COIN));
 
         audio.IsSystemSoundMuted = true;
-        Engine.Reset();
-        Host.Boot();
+        Game.Restart();
         Host.Wait(0.5f);
         Assert.True(AudioManager.Instance.IsSystemSoundMuted);
         AudioManager.Instance.PlayEffect(AudioManager.COIN);
