@@ -19,7 +19,7 @@ public static class Scenes
         Engine.RegisterScene("Tutorial", () => Level(false, "Tutorial"));
         Engine.RegisterScene("Calibration", Calibration);
         Engine.RegisterScene("Settings", Settings);
-        Engine.RegisterScene("Achievements", () => Screen("Achievements", "app_achievements_title"));
+        Engine.RegisterScene("Achievements", Achievements);
         Engine.RegisterScene("RemoveAds", RemoveAds);
         Engine.RegisterScene("RemoveAdsInfo", () => Label("Info", Screen("RemoveAdsInfo", "app_remove_ads_info_title"), "app_remove_ads_info"));
         Engine.RegisterScene("Login", () => Screen("Login", "app_login_title"));
@@ -195,6 +195,7 @@ public static class Scenes
         canvas.gameObject.AddComponent<Animation>();
         var scroll = Scroll("MenuScroll", canvas);
         canvas.gameObject.AddComponent<MenuAnimationController>().scrollView = scroll;
+        scroll.content.gameObject.AddComponent<ExecuteLayoutsOnce>().layouts = new LayoutGroup[] { scroll.content.gameObject.AddComponent<VerticalLayoutGroup>() };
         Label("Title", scroll.content, "app_menu_title");
         Button("Play", scroll.content, "app_menu_play", menu.PlayAction);
         Button("Kits", scroll.content, "app_menu_kits", menu.KitsAction);
@@ -214,7 +215,10 @@ public static class Scenes
         cards.container = Add<VerticalLayoutGroup>("Cards", scroll.content).transform;
         cards.cardPrefab = KitCard();
 
-        var coins = Add<HorizontalLayoutGroup>("GetCoins", scroll.content).transform;
+        scroll.content.gameObject.AddComponent<ContentSizeFitter>();
+        scroll.content.gameObject.AddComponent<ContentFitter>();
+        var coins = Add<GridLayoutGroup>("GetCoins", scroll.content).transform;
+        coins.gameObject.AddComponent<GridLayoutScaler>();
         CoinsCard(coins, "CoinsPack", "app_get_coins_pack", 50, 0, IAPManager.BUY_50_COINS, c => c.BuyCoins);
         CoinsCard(coins, "RateGame", "app_get_coins_rate", 20, 1800, null, c => c.RateGame);
         CoinsCard(coins, "RewardedVideo", "app_get_coins_video", 10, 300, null, c => c.WatchRewardedAd);
@@ -316,6 +320,8 @@ public static class Scenes
         pads.precisionText = precision;
 
         var canvas = Canvas("GameCanvas");
+        Add<InvisibleGraphic>("TouchArea", canvas);
+        new GameObject("EditorGuides").AddComponent<DestroyOnPlay>();
         var special = canvas.gameObject.AddComponent<SpecialManager>();
         special.background = new GameObject("SpecialBackground").AddComponent<SpecialBackground>();
         special.background.gameObject.SetActive(false);
@@ -355,6 +361,18 @@ public static class Scenes
         Button("Calibration", canvas, "app_settings_calibration", () => menu.PushScene("Calibration"));
         Button("Tutorial", canvas, "app_settings_tutorial", menu.TutorialAction);
         Button("Register", canvas, "app_settings_register", () => menu.PushScene("Register"));
+        Button("AdsTest", canvas, "app_ads_test_title", () => menu.PushScene("AdsTest")).gameObject.AddComponent<DestroyIfRelease>();
+    }
+
+    static void Achievements()
+    {
+        var canvas = Screen("Achievements", "app_achievements_title");
+        var stepper = Add<StepperProgress>("KitsPlayed", canvas);
+        stepper.background = Add<Image>("StepperBackground", stepper.transform);
+        stepper.foreground = Add<Image>("StepperForeground", stepper.transform);
+        stepper.enabledCount = Mathf.Min(MainManager.Instance.KitStartCount, stepper.total);
+        var overlay = Add<Image>("Overlay", canvas).gameObject.AddComponent<OverlayBackground>();
+        Button("Dim", canvas, "app_achievements_dim", overlay.Show);
     }
 
     static void RemoveAds()
