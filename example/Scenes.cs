@@ -373,6 +373,7 @@ public static class Scenes
         stepper.enabledCount = Mathf.Min(MainManager.Instance.KitStartCount, stepper.total);
         var overlay = Add<Image>("Overlay", canvas).gameObject.AddComponent<OverlayBackground>();
         Button("Dim", canvas, "app_achievements_dim", overlay.Show);
+        Button("Share", canvas, "app_achievements_share", canvas.gameObject.AddComponent<Share>().ShareImg);
     }
 
     static void RemoveAds()
@@ -412,5 +413,8 @@ public static class Scenes
         test.bannerButton = Button("Banner", canvas, "app_ads_test_banner", test.ToggleBanner);
         test.interstitialButton = Button("Interstitial", canvas, "app_ads_test_interstitial", test.ShowInterstitial);
         test.rewardedButton = Button("Rewarded", canvas, "app_ads_test_rewarded", test.ShowRewarded);
+        var banner = new GameObject("BannerManager").AddComponent<AdBannerManager>();
+        banner.androidId = "ca-app-pub-3940256099942544/6300978111";
+        banner.autoLoad = banner.autoShow = true;
     }
 }
