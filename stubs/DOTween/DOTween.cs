@@ -33,8 +33,6 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal bool killed, inSequence;
 
-        public bool IsActive() { return !killed; }
-
         internal abstract void Goto(float time);
 
         // Moves the tween on; true once it has completed.

@@ -40,7 +40,6 @@ namespace UnityEngine
         {
             Time.deltaTime = dt;
             Time.time += dt;
-            Time.frameCount++;
             if (pendingScene != null) LoadPendingScene();
             var live = Behaviours().ToList();
             foreach (var b in live.Where(b => !b.started && b.isActiveAndEnabled))

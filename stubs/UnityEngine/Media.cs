@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
         public float aspect = 9f / 16f;
-        public static Camera main { get { return FindObjectOfType<Camera>(); } }
 
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
@@ -82,10 +81,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = "Sprite" }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = "Sprite" }; }
     }
 
     public class TextAsset : Object

@@ -97,7 +97,6 @@ namespace UnityEngine.Networking
     public class DownloadHandlerBuffer
     {
         internal byte[] bytes = new byte[0];
-        public byte[] data { get { return bytes; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
     }
 
@@ -107,7 +106,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return task.IsCompleted; } }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         Dictionary<string, string> headers = new Dictionary<string, string>();
         public string url;
@@ -116,16 +115,12 @@ namespace UnityEngine.Networking
         public DownloadHandlerBuffer downloadHandler = new DownloadHandlerBuffer();
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isNetworkError { get { return error != null && responseCode == 0; } }
-        public bool isHttpError { get { return responseCode >= 400; } }
 
         public UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
         }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
 
         public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
 
@@ -146,7 +141,5 @@ namespace UnityEngine.Networking
             });
             return new UnityWebRequestAsyncOperation { task = task };
         }
-
-        public void Dispose() { }
     }
 }

@@ -144,13 +144,11 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Vector3 position { get { return localPosition; } set { localPosition = value; } }
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
