@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -100,5 +101,44 @@ public class ApiTests
             Assert.Equal(i == 0 ? "Welcome!" : "User exists", AlertManager.Instance.titleLabel.text);
             Host.Command("tap AlertNo");
         }
+    }
+
+    [Fact]
+    public void AccountJobsRunAgainstTheBackend()
+    {
+        Game.Boot();
+        using var server = Game.StartServer();
+        APITokenResult facebook = null;
+        Run(API.FacebookLoginWithToken("fb-token", r => facebook = r));
+        APIBase.saveAppToken(facebook.id);
+
+        bool ok = false, uploaded = false;
+        Run(API.PostForgotPassword("nobody@example.com", r => ok = r, e => Assert.Equal(404, e.statusCode)));
+        Assert.False(ok);
+        Run(API.UpdatePicture(new Texture2D(3, 3), r => uploaded = r));
+        Assert.True(uploaded);
+        UserData user = null;
+        Run(API.PatchUserCoins(30, u => user = u));
+        Assert.Equal(30, user.coins);
+        Run(API.PostIAPAndroidPurchase("{\"productId\":\"com.fendania.spt.coins.50\"}", u => user = u));
+        Assert.Equal("Facebook user", user.name);
+
+        PurchaseData purchase = null;
+        Run(API.PostPurchase(2, p => purchase = p));
+        Assert.Equal(2, purchase.kitId);
+        GetKitsData kits = null;
+        Run(API.GetKitsList(0, k => kits = k));
+        Assert.Equal(new[] { 1, 2, 3, 4 }, kits.kits.Select(k => k.Id));
+        Assert.True(kits.kits[1].IsPurchasedRemote);
+
+        Run(API.SendScore(1, 120, 0.8f));
+        RankingData global = null, friends = null;
+        Run(API.GetGlobalRanking(1, r => global = r));
+        Run(API.GetFriendsRanking(1, r => friends = r));
+        Assert.Equal(120, global.scores.Single().score);
+        Assert.Equal("Facebook user", friends.scores.Single().name);
+
+        Game.Restart();
+        Game.WaitFor(() => PurchasesDataContainer.Instance != null && PurchasesDataContainer.Instance.HasPurchasedKit(2));
     }
 }
