@@ -8,7 +8,6 @@ using UnityEngine.Networking;
 public class APIBase
 {
 	static List<UnityWebRequest> queue = new List<UnityWebRequest>();
-	static bool sendingQueue;
 
 	protected static string API_BASE_URL
 	{
@@ -113,22 +112,18 @@ public class APIBase
 	protected static IEnumerator BaseWWWEnqueue(string url, APIRequestForm form, Dictionary<string, string> headers, Dictionary<string, List<string>> query, bool auth)
 	{
 		queue.Add(CreateRequest(url, form, headers, query, auth, null));
-		if (sendingQueue) {
-			yield break;
-		}
 
-		sendingQueue = true;
 		while (queue.Count > 0) {
 			var queued = queue[0];
+			queue.RemoveAt(0);
 			var request = CreateRequest(queued.url, null, null, null, false, queued.uploadHandler.data);
 			yield return request.SendWebRequest();
 			if (!IsSuccess(request)) {
 				Debug.LogWarning("API QUEUE: request kept for the next call: " + request.error);
-				break;
+				queue.Insert(0, queued);
+				yield break;
 			}
-			queue.RemoveAt(0);
 		}
-		sendingQueue = false;
 	}
 
 	protected static IEnumerator SendS3File(string url, byte[] bytes, Dictionary<string, string> headers, Action<bool> result)
