@@ -22,6 +22,12 @@ public static class Game
         if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         Directory.CreateDirectory(DataDir);
         PlayerPrefs.DeleteAll();
+        ForgetStore();
+    }
+
+    // The store connection is static in IAPManager: a new process starts without it.
+    static void ForgetStore()
+    {
         typeof(IAPManager).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
@@ -29,7 +35,7 @@ public static class Game
     public static void Restart()
     {
         Engine.Reset();
-        typeof(IAPManager).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        ForgetStore();
         Host.Boot();
     }
 
