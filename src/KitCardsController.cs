@@ -60,6 +60,10 @@ public class KitCardsController : MonoBehaviour
 		data.Timestamp = result.timestamp;
 		KitsDataContainer.Instance.Save();
 
+		// A tapped card keeps its kit loading: the cards are built again once it is done.
+		while (LoadingController.Instance.IsLoading) {
+			yield return null;
+		}
 		ShowCards();
 	}
 }

@@ -125,18 +125,25 @@ public class KitTests
         Assert.False(LoadingController.Instance.IsLoading);
         Host.Command("tap AlertNo");
 
+        // A second visit: the card is tapped while the sync runs; both answers come in before the next frame.
+        SceneManager.LoadScene("Kits");
+        Game.Frames(2);
         Host.Command("tap Kit First Steps");
+        Assert.Equal(1, KitsDataContainer.Instance.Data.Timestamp);
         Assert.Equal("Downloading kit...", LoadingController.Instance.canvas.text.text);
+        System.Threading.Thread.Sleep(500);
         Game.WaitFor(() => SceneManager.GetActiveScene().name == "MusicPreview");
+        Assert.Equal(2, KitsDataContainer.Instance.Data.Timestamp);
         Assert.False(LoadingController.Instance.canvas.gameObject.activeSelf);
         Assert.Equal(1, MainManager.Instance.CurrentKit.Id);
         Assert.True(MainManager.Instance.CurrentKit.IsDownloaded);
 
         var preview = Object.FindObjectOfType<MusicPreviewSlider>();
         Game.WaitFor(() => preview.IsInteractable);
+        Host.Command("slide PreviewSlider 0.5");
         Host.Command("tap Preview");
         Host.Wait(1, false);
-        Assert.True(preview.slider.value > 0);
+        Assert.True(preview.slider.value > 0.5f);
         Host.Command("tap Preview");
         Assert.Equal(0, preview.slider.value);
     }

@@ -116,23 +116,18 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public float volume = 1;
         public float time;
-        bool paused;
         public bool isPlaying { get; private set; }
 
+        // A playing source restarts; a paused or stopped one starts where its time stands (Stop rewinds).
         public void Play()
         {
-            if (!paused) time = 0;
-            paused = false;
+            if (isPlaying) time = 0;
             isPlaying = clip != null;
         }
 
-        public void Stop() { isPlaying = paused = false; time = 0; }
+        public void Stop() { isPlaying = false; time = 0; }
 
-        public void Pause()
-        {
-            paused = isPlaying;
-            isPlaying = false;
-        }
+        public void Pause() { isPlaying = false; }
 
         void Update()
         {
