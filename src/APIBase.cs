@@ -118,10 +118,13 @@ public class APIBase
 			queue.RemoveAt(0);
 			var request = CreateRequest(queued.url, null, null, null, false, queued.uploadHandler.data);
 			yield return request.SendWebRequest();
-			if (!IsSuccess(request)) {
+			if (request.responseCode == 0) {
 				Debug.LogWarning("API QUEUE: request kept for the next call: " + request.error);
 				queue.Insert(0, queued);
 				yield break;
+			}
+			if (!IsSuccess(request)) {
+				Debug.LogWarning("API QUEUE: request refused with " + request.responseCode);
 			}
 		}
 	}

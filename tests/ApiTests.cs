@@ -50,7 +50,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void RegisteringATakenEmailFailsWith422AndWrongPasswordsWith401()
+    public void RegisterLoginAndPurchaseErrorsComeBackAsLoopBackErrors()
     {
         Game.Reset();
         using var server = Game.StartServer();
@@ -60,10 +60,23 @@ public class ApiTests
         Run(API.Register("Other", "ana@example.com", "x", null, r => { }, e => error = e));
         Assert.Equal(422, error.statusCode);
 
+        error = null;
+        Run(API.Register("Blank", "", "violet-42", null, r => { }, e => error = e));
+        Assert.Equal(422, error.statusCode);
+
         Assert.NotNull(Login("ana@example.com", "secret"));
         error = null;
         Run(API.LoginWithEmail("ana@example.com", "wrong", null, e => error = e));
         Assert.Equal(401, error.statusCode);
+        error = null;
+        Run(API.LoginWithEmail("", "violet-42", null, e => error = e));
+        Assert.Equal(401, error.statusCode);
+
+        // A body the backend cannot read is answered with a 400, and it keeps serving.
+        APIBase.saveAppToken(Login("ana@example.com", "secret"));
+        Run(API.PostIAPAndroidPurchase("not json", u => { }, e => error = e));
+        Assert.Equal(400, error.statusCode);
+        Assert.NotNull(Login("ana@example.com", "secret"));
     }
 
     [Fact]
@@ -82,6 +95,14 @@ public class ApiTests
 
         Run(API.SendScore(7, 200, 0.9f));
         Assert.Equal(new[] { 100, 200 }, BackendServer.Scores(7));
+
+        // A score the server refuses (a stale token) leaves the queue: the next ones still go.
+        APIBase.saveAppToken("stale-token");
+        Run(API.SendScore(7, 300, 0.9f));
+        APIBase.saveAppToken(Login("ana@example.com", "secret"));
+        Run(API.SendScore(7, 400, 0.9f));
+        Run(API.SendScore(7, 500, 0.9f));
+        Assert.Equal(new[] { 100, 200, 400, 500 }, BackendServer.Scores(7));
     }
 
     [Fact]

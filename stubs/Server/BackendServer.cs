@@ -74,7 +74,13 @@ public static class BackendServer
         lock (gate)
         {
             try { reply = Route(request.HttpMethod, request.Url.AbsolutePath, request.QueryString, body, ref status, ref contentType); }
-            catch (HttpError e) { status = e.status; reply = new { error = new { statusCode = e.status, name = "Error", message = e.Message, code = e.code } }; }
+            catch (Exception e)
+            {
+                // A request it cannot read (a body that is not JSON, a missing field) is a 400, and the server keeps serving.
+                var error = e as HttpError ?? new HttpError(400, "BAD_REQUEST", e.Message);
+                status = error.status;
+                reply = new { error = new { statusCode = error.status, name = "Error", message = error.Message, code = error.code } };
+            }
         }
         var data = reply as byte[] ?? Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
         context.Response.StatusCode = status;
@@ -98,6 +104,8 @@ public static class BackendServer
         switch (method + " " + path)
         {
             case "POST /api/accounts/register":
+                if (!System.Text.RegularExpressions.Regex.IsMatch(form.GetValueOrDefault("email") ?? "", @"^[^@\s]+@[^@\s]+\.[^@\s]+$") || string.IsNullOrEmpty(form.GetValueOrDefault("password")))
+                    throw new HttpError(422, "VALIDATION_ERROR", "The `user` instance is not valid. Details: `email` or `password` is blank or invalid.");
                 if (accounts.Any(a => a.email == form["email"])) throw new HttpError(422, "EMAIL_EXISTS", "The `user` instance is not valid. Details: `email` Email already exists.");
                 var account = new Account { id = Guid.NewGuid().ToString("N"), name = form["name"], email = form["email"], password = form["password"] };
                 accounts.Add(account);
