@@ -23,6 +23,8 @@ public static class Game
         Directory.CreateDirectory(DataDir);
         PlayerPrefs.DeleteAll();
         ForgetStore();
+        // A new device: the store's receipts of earlier tests' purchases are gone.
+        ((System.Collections.IDictionary)typeof(UnityEngine.Purchasing.UnityPurchasing).GetField("receipts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
     }
 
     // The store connection is static in IAPManager: a new process starts without it.

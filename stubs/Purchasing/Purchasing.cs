@@ -1,8 +1,8 @@
 // Stand-in for Unity IAP and the store behind it (billing): products come from the builder with
 // prices from catalog.json; it answers unpaid, so InitiatePurchase ends in OnPurchaseFailed
 // (PaymentDeclined). Only a test's own call to ApproveNextPurchaseForTests makes the next purchase
-// pay: the product then gets a Google-Play-style Unity receipt (kept on disk for subscriptions)
-// and ProcessPurchase runs. Apple's RestoreTransactions answers with nothing to restore.
+// pay: the product then gets a Google-Play-style Unity receipt (a subscription's is kept in memory,
+// for the next start in the same process) and ProcessPurchase runs. Apple's RestoreTransactions answers with nothing to restore.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,7 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         static bool approveNext;
+        static Dictionary<string, string> receipts = new Dictionary<string, string>();
 
         public static void ApproveNextPurchaseForTests() { approveNext = true; }
 
@@ -109,13 +110,10 @@ namespace UnityEngine.Purchasing
             IStoreListener listener;
             public ProductCollection products { get; private set; }
 
-            static string ReceiptsPath { get { return Path.Combine(Application.persistentDataPath, "store-receipts.json"); } }
-
             public Store(IStoreListener listener, List<ProductDefinition> definitions)
             {
                 this.listener = listener;
                 var prices = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Purchasing", "catalog.json")));
-                var receipts = File.Exists(ReceiptsPath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(ReceiptsPath)) : new Dictionary<string, string>();
                 products = new ProductCollection
                 {
                     products = definitions.Select(d => new Product
@@ -123,7 +121,7 @@ namespace UnityEngine.Purchasing
                         definition = d,
                         availableToPurchase = prices.ContainsKey(d.id),
                         metadata = new ProductMetadata { localizedPriceString = prices.ContainsKey(d.id) ? prices[d.id] : "-" },
-                        receipt = receipts.ContainsKey(d.id) ? receipts[d.id] : null
+                        receipt = receipts.GetValueOrDefault(d.id)
                     }).ToArray()
                 };
             }
@@ -143,7 +141,7 @@ namespace UnityEngine.Purchasing
                 string payload = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", json }, { "signature", Convert.ToBase64String(Guid.NewGuid().ToByteArray()) } });
                 product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> { { "Store", "GooglePlay" }, { "TransactionID", order }, { "Payload", payload } });
                 if (product.definition.type == ProductType.Subscription)
-                    File.WriteAllText(ReceiptsPath, JsonSerializer.Serialize(products.all.Where(p => p.hasReceipt).ToDictionary(p => p.definition.id, p => p.receipt)));
+                    receipts[product.definition.id] = product.receipt;
                 if (listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }) == PurchaseProcessingResult.Complete && product.definition.type == ProductType.Consumable)
                     product.receipt = null;
             }
