@@ -147,6 +147,7 @@ public static class Host
         if (c is Image image && !image.enabled) return "hidden";
         if (c is PrecisionText grade) return Grade(grade);
         if (c is ImageProgress imageProgress) return imageProgress.Progress + "/5";
+        if (c is AudioManager audio && audio == AudioManager.Instance) return (audio.IsPlaying(AudioManager.BACKGROUND_TRACK) ? "music playing" : "music stopped") + (audio.IsSystemSoundMuted ? ", muted" : string.Empty);
         if (c is AdsManager ads && ads == AdsManager.Instance) return ads.IsBannerVisible ? "ad banner shown" : "ad banner hidden";
         if (c is PadsManager pads) return string.Format("score {0}, perfect {1}, hit {2}, miss {3}, coins {4}", pads.Score, pads.PerfectCount, pads.HitCount, pads.MissCount, pads.CoinCount);
         if (c is LevelController level) return string.Format(CultureInfo.InvariantCulture, "time {0:0.00}s{1}{2}", level.LevelTime, level.IsPaused ? ", paused" : string.Empty, level.IsGameOver ? ", GAME OVER" : string.Empty);

@@ -361,6 +361,13 @@ public static class Scenes
         Button("Calibration", canvas, "app_settings_calibration", () => menu.PushScene("Calibration"));
         Button("Tutorial", canvas, "app_settings_tutorial", menu.TutorialAction);
         Button("Register", canvas, "app_settings_register", () => menu.PushScene("Register"));
+        Button("Sounds", canvas, "app_settings_sounds", () => {
+            var audio = AudioManager.Instance;
+            audio.IsSystemSoundMuted = !audio.IsSystemSoundMuted;
+            audio.ForcePlayEffect(AudioManager.SWITCH_ON_OFF);
+            if (audio.IsSystemSoundMuted) audio.StopBackgroundMusic();
+            else audio.PlayBackgroundMusicIfNeeded();
+        });
         Button("AdsTest", canvas, "app_ads_test_title", () => menu.PushScene("AdsTest")).gameObject.AddComponent<DestroyIfRelease>();
     }
 

@@ -39,8 +39,8 @@ public class AudioManager : MonoBehaviour {
     
     //System sound is muted?
     public bool IsSystemSoundMuted {
-        get { return PlayerPrefs.GetInt("system_sounds") == 0; }
-        set { PlayerPrefs.SetInt("system_sounds", (value) ? 0 : 1); }
+        get { return PlayerPrefs.GetInt("system_sounds") == 1; }
+        set { PlayerPrefs.SetInt("system_sounds", (value) ? 1 : 0); }
     }
 
     //Effects names

@@ -57,17 +57,19 @@ public class StartTests
     }
 
     [Fact]
-    public void SoundLoadsEffectsPlaysMusicAndStaysMutedAfterARestart()
+    public void ANewInstallHasSoundAndTheSettingsSwitchMutesItAcrossARestart()
     {
-        Game.Reset();
-        PlayerPrefs.SetInt("system_sounds", 1);
-        Host.Boot();
+        Game.Boot();
         var audio = AudioManager.Instance;
         Game.WaitFor(() => audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
         audio.PlayEffect(AudioManager.COIN);
         Assert.True(audio.IsPlaying(AudioManager.COIN));
 
-        audio.IsSystemSoundMuted = true;
+        Host.Command("tap Settings");
+        Game.WaitFor(() => Host.Find("Sounds") != null);
+        Host.Command("tap Sounds");
+        Assert.True(audio.IsSystemSoundMuted);
+        Assert.False(audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
         Game.Restart();
         Host.Wait(0.5f);
         Assert.True(AudioManager.Instance.IsSystemSoundMuted);
