@@ -149,9 +149,15 @@ public static class Host
         if (c is ImageProgress imageProgress) return imageProgress.Progress + "/5";
         if (c is AudioManager audio && audio == AudioManager.Instance) return (audio.IsPlaying(AudioManager.BACKGROUND_TRACK) ? "music playing" : "music stopped") + (audio.IsSystemSoundMuted ? ", muted" : string.Empty);
         if (c is AdsManager ads && ads == AdsManager.Instance) return ads.IsBannerVisible ? "ad banner shown" : "ad banner hidden";
+        if (c is AdBannerManager manager)
+        {
+            var banner = (GoogleMobileAds.Api.BannerView)typeof(AdBannerManager).GetField("bannerView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
+            return banner != null && banner.IsVisible ? "ad banner shown" : "ad banner hidden";
+        }
         if (c is PadsManager pads) return string.Format("score {0}, perfect {1}, hit {2}, miss {3}, coins {4}", pads.Score, pads.PerfectCount, pads.HitCount, pads.MissCount, pads.CoinCount);
         if (c is LevelController level) return string.Format(CultureInfo.InvariantCulture, "time {0:0.00}s{1}{2}", level.LevelTime, level.IsPaused ? ", paused" : string.Empty, level.IsGameOver ? ", GAME OVER" : string.Empty);
-        if (c is Pad pad) return string.Format(CultureInfo.InvariantCulture, "{0} in {1:0.00}s", pad.tile.isCoin ? "coin" : "pad", pad.TimeToPerfect);
+        if (c is Pad pad) return string.Format(CultureInfo.InvariantCulture, "{0} in {1:0.00}s at y {2:0.00}", pad.tile.isCoin ? "coin" : "pad", pad.TimeToPerfect, pad.transform.localPosition.y);
+        if (c is TrackColumn column) return string.Format(CultureInfo.InvariantCulture, "column at x {0:0.00}", column.transform.localPosition.x);
         if (c is MusicPreviewSlider preview) return preview.IsInteractable ? "music loaded" : "music loading";
         if (c is SpecialProgress progress) return string.Format(CultureInfo.InvariantCulture, "special {0:0.00}{1}", progress.Progress, progress.isCompleted ? " (full)" : string.Empty);
         return null;

@@ -196,7 +196,7 @@ public static class Scenes
         var scroll = Scroll("MenuScroll", canvas);
         canvas.gameObject.AddComponent<MenuAnimationController>().scrollView = scroll;
         scroll.content.gameObject.AddComponent<ExecuteLayoutsOnce>().layouts = new LayoutGroup[] { scroll.content.gameObject.AddComponent<VerticalLayoutGroup>() };
-        Label("Title", scroll.content, "app_menu_title");
+        TextPro("Title", scroll.content).gameObject.AddComponent<TranslateTextMeshPro>().TranslationKey = "app_menu_title";
         Button("Play", scroll.content, "app_menu_play", menu.PlayAction);
         Button("Kits", scroll.content, "app_menu_kits", menu.KitsAction);
         Button("Settings", scroll.content, "app_menu_settings", menu.SettingsAction);
@@ -255,6 +255,7 @@ public static class Scenes
         card.lockDuration = lockDuration;
         card.androidProductId = card.iOSProductId = productId;
         Label(name + "Title", card.transform, key);
+        if (reward > 0) Add<Text>(name + "Amount", card.transform).gameObject.AddComponent<TranslateCoinAmount>().Amount = reward;
         card.rewardLabel = TextPro(name + "Reward", card.transform, "app_get_coins_reward");
         card.priceLabel = TextPro(name + "Price", card.transform);
         card.lockedContainer = UI(name + "Locked", card.transform);
@@ -306,7 +307,7 @@ public static class Scenes
             pads.columns[i] = column;
             feedback.Columns[i] = column.transform;
         }
-        columns.centerChild = true;
+        columns.leftMargin = columns.rightMargin = true;
         new GameObject("Triggers").AddComponent<TrackTriggers>();
         new GameObject("PerfectArea").AddComponent<PerfectArea>().topOffset = -3.5f;
 
@@ -358,16 +359,22 @@ public static class Scenes
     {
         var canvas = Screen("Settings", "app_settings_title");
         var menu = canvas.gameObject.AddComponent<MenuManager>();
-        Button("Calibration", canvas, "app_settings_calibration", () => menu.PushScene("Calibration"));
-        Button("Tutorial", canvas, "app_settings_tutorial", menu.TutorialAction);
-        Button("Register", canvas, "app_settings_register", () => menu.PushScene("Register"));
-        Button("Sounds", canvas, "app_settings_sounds", () => {
+        var calibration = Button("Calibration", canvas, null, () => menu.PushScene("Calibration"));
+        var tutorial = Button("Tutorial", canvas, null, menu.TutorialAction);
+        var register = Button("Register", canvas, null, () => menu.PushScene("Register"));
+        var sounds = Button("Sounds", canvas, null, () => {
             var audio = AudioManager.Instance;
             audio.IsSystemSoundMuted = !audio.IsSystemSoundMuted;
             audio.ForcePlayEffect(AudioManager.SWITCH_ON_OFF);
             if (audio.IsSystemSoundMuted) audio.StopBackgroundMusic();
             else audio.PlayBackgroundMusicIfNeeded();
         });
+        canvas.gameObject.AddComponent<TranslatableTextsController>().TranslatableTexts = new[] {
+            new TranslatableText { Text = Label("CalibrationLabel", calibration.transform, null), TranslationKey = "app_settings_calibration" },
+            new TranslatableText { Text = Label("TutorialLabel", tutorial.transform, null), TranslationKey = "app_settings_tutorial" },
+            new TranslatableText { Text = Label("RegisterLabel", register.transform, null), TranslationKey = "app_settings_register" },
+            new TranslatableText { Text = Label("SoundsLabel", sounds.transform, null), TranslationKey = "app_settings_sounds" }
+        };
         Button("AdsTest", canvas, "app_ads_test_title", () => menu.PushScene("AdsTest")).gameObject.AddComponent<DestroyIfRelease>();
     }
 
@@ -377,7 +384,7 @@ public static class Scenes
         var stepper = Add<StepperProgress>("KitsPlayed", canvas);
         stepper.background = Add<Image>("StepperBackground", stepper.transform);
         stepper.foreground = Add<Image>("StepperForeground", stepper.transform);
-        stepper.enabledCount = Mathf.Min(MainManager.Instance.KitStartCount, stepper.total);
+        stepper.enabledCount = 2;
         var overlay = Add<Image>("Overlay", canvas).gameObject.AddComponent<OverlayBackground>();
         Button("Dim", canvas, "app_achievements_dim", overlay.Show);
         Button("Share", canvas, "app_achievements_share", canvas.gameObject.AddComponent<Share>().ShareImg);
@@ -417,9 +424,14 @@ public static class Scenes
     {
         var canvas = Screen("AdsTest", "app_ads_test_title");
         var test = canvas.gameObject.AddComponent<AdsTest>();
-        test.bannerButton = Button("Banner", canvas, "app_ads_test_banner", test.ToggleBanner);
-        test.interstitialButton = Button("Interstitial", canvas, "app_ads_test_interstitial", test.ShowInterstitial);
-        test.rewardedButton = Button("Rewarded", canvas, "app_ads_test_rewarded", test.ShowRewarded);
+        test.bannerButton = Button("Banner", canvas, null, test.ToggleBanner);
+        test.interstitialButton = Button("Interstitial", canvas, null, test.ShowInterstitial);
+        test.rewardedButton = Button("Rewarded", canvas, null, test.ShowRewarded);
+        canvas.gameObject.AddComponent<TranslatableTextsMeshProController>().TranslatableTextsMeshPro = new[] {
+            new TranslatableTextMeshPro { TextMesh = TextPro("BannerLabel", test.bannerButton.transform), TranslationKey = "app_ads_test_banner" },
+            new TranslatableTextMeshPro { TextMesh = TextPro("InterstitialLabel", test.interstitialButton.transform), TranslationKey = "app_ads_test_interstitial" },
+            new TranslatableTextMeshPro { TextMesh = TextPro("RewardedLabel", test.rewardedButton.transform), TranslationKey = "app_ads_test_rewarded" }
+        };
         var banner = new GameObject("BannerManager").AddComponent<AdBannerManager>();
         banner.androidId = "ca-app-pub-3940256099942544/6300978111";
         banner.autoLoad = banner.autoShow = true;

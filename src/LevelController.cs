@@ -36,6 +36,7 @@ public class LevelController : MonoBehaviour
 	IEnumerator Start()
 	{
 		kit = string.IsNullOrEmpty(builtInKit) ? MainManager.Instance.CurrentKit : Kit.LoadFromStreamingAssets(builtInKit);
+		PadsManager.Instance.padSpeed = kit.Speed;
 
 		if (IsCalibrating) {
 			Analytics.GameCalibrate();

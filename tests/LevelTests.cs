@@ -10,7 +10,7 @@ public class LevelTests
 
     static Kit Play(int id, string tiles, string scene = "game")
     {
-        var kit = new Kit { Id = id, Name = "Level" + id, BPM = 120 };
+        var kit = new Kit { Id = id, Name = "Level" + id, BPM = 120, Speed = 7 };
         Game.WriteBundle(kit.AssetBundlePath, "{\"tiles\":[" + tiles + "]}", 20);
         MainManager.Instance.CurrentKit = kit;
         SceneManager.LoadScene(scene);
@@ -47,6 +47,8 @@ public class LevelTests
 
         Press(1.0f, "K");
         Assert.Equal(-5, Pads.Score);
+        var pad = Object.FindObjectsOfType<Pad>().First();
+        Assert.Equal(kit.Speed, (pad.transform.localPosition.y - PerfectArea.Instance.topOffset) / pad.TimeToPerfect, 2);
         Press(2.0f, "D");
         Assert.Equal("+ 10", Pads.precisionText.scoreText.text);
         Press(2.64f, "F");
