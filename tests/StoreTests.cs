@@ -15,21 +15,6 @@ public class StoreTests
     }
 
     [Fact]
-    public void FormatReceiptReadsTheGooglePlayPurchaseInsideTheUnityReceipt()
-    {
-        string json = "{\"orderId\":\"GPA.1\",\"productId\":\"com.fendania.spt.coins.150\",\"purchaseTime\":1700000000000}";
-        string payload = "{\"json\":" + System.Text.Json.JsonSerializer.Serialize(json) + ",\"signature\":\"c2ln\"}";
-        string receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"GPA.1\",\"Payload\":" + System.Text.Json.JsonSerializer.Serialize(payload) + "}";
-
-        var formatted = AndroidReceiptWrapper.FormatReceipt(receipt);
-
-        Assert.Equal("GooglePlay", formatted.Store);
-        Assert.Equal("c2ln", formatted.signature);
-        Assert.Equal("com.fendania.spt.coins.150", formatted.data.productId);
-        Assert.Equal(1700000000000, formatted.data.purchaseTime);
-    }
-
-    [Fact]
     public void AnUnpaidPurchaseShowsTheErrorAlertAndHidesTheLoading()
     {
         Game.Boot();

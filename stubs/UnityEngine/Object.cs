@@ -132,8 +132,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true); }
         public void Invoke(string methodName, float time) { Engine.Schedule(time, () => Engine.Call(this, methodName)); }
         public static void print(object message) { Debug.Log(message); }
     }
