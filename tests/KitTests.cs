@@ -125,9 +125,9 @@ public class KitTests
         Assert.False(LoadingController.Instance.IsLoading);
         Host.Command("tap AlertNo");
 
-        // A second visit: the card is tapped while the sync runs; both answers come in before the next frame.
+        // A second visit: the card is tapped in the first frame, while the sync runs; both answers come in before the next frame.
         SceneManager.LoadScene("Kits");
-        Game.Frames(2);
+        Game.Frames(1);
         Host.Command("tap Kit First Steps");
         Assert.Equal(1, KitsDataContainer.Instance.Data.Timestamp);
         Assert.Equal("Downloading kit...", LoadingController.Instance.canvas.text.text);
