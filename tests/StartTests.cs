@@ -67,6 +67,8 @@ public class StartTests
 
         Host.Command("tap Settings");
         Game.WaitFor(() => Host.Find("Sounds") != null);
+        Host.Frame();
+        Assert.Equal("Sounds", Host.Find("SoundsLabel").GetComponent<UnityEngine.UI.Text>().text);
         Host.Command("tap Sounds");
         Assert.True(audio.IsSystemSoundMuted);
         Assert.False(audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
