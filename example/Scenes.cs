@@ -22,7 +22,7 @@ public static class Scenes
         Engine.RegisterScene("Achievements", Achievements);
         Engine.RegisterScene("RemoveAds", RemoveAds);
         Engine.RegisterScene("RemoveAdsInfo", () => Label("Info", Screen("RemoveAdsInfo", "app_remove_ads_info_title"), "app_remove_ads_info"));
-        Engine.RegisterScene("Login", () => Screen("Login", "app_login_title"));
+        Engine.RegisterScene("Login", LoginScreen);
         Engine.RegisterScene("Register", RegisterScreen);
         Engine.RegisterScene("AdsTest", AdsTest);
     }
@@ -362,6 +362,8 @@ public static class Scenes
         var calibration = Button("Calibration", canvas, null, () => menu.PushScene("Calibration"));
         var tutorial = Button("Tutorial", canvas, null, menu.TutorialAction);
         var register = Button("Register", canvas, null, () => menu.PushScene("Register"));
+        var login = Button("Login", canvas, null, () => menu.PushScene("Login"));
+        var logout = Button("Logout", canvas, null, () => LoginManager.Instance.Logout());
         var sounds = Button("Sounds", canvas, null, () => {
             var audio = AudioManager.Instance;
             audio.IsSystemSoundMuted = !audio.IsSystemSoundMuted;
@@ -373,6 +375,8 @@ public static class Scenes
             new TranslatableText { Text = Label("CalibrationLabel", calibration.transform, null), TranslationKey = "app_settings_calibration" },
             new TranslatableText { Text = Label("TutorialLabel", tutorial.transform, null), TranslationKey = "app_settings_tutorial" },
             new TranslatableText { Text = Label("RegisterLabel", register.transform, null), TranslationKey = "app_settings_register" },
+            new TranslatableText { Text = Label("LoginLabel", login.transform, null), TranslationKey = "app_settings_login" },
+            new TranslatableText { Text = Label("LogoutLabel", logout.transform, null), TranslationKey = "app_settings_logout" },
             new TranslatableText { Text = Label("SoundsLabel", sounds.transform, null), TranslationKey = "app_settings_sounds" }
         };
         Button("AdsTest", canvas, "app_ads_test_title", () => menu.PushScene("AdsTest")).gameObject.AddComponent<DestroyIfRelease>();
@@ -418,6 +422,15 @@ public static class Scenes
         register.emailInput = Add<InputField>("Email", canvas);
         register.passwordInput = Add<InputField>("Password", canvas);
         register.registerButton = Button("RegisterButton", canvas, "app_register_button", register.Register);
+    }
+
+    static void LoginScreen()
+    {
+        var canvas = Screen("Login", "app_login_title");
+        var login = canvas.gameObject.AddComponent<LoginController>();
+        login.emailInput = Add<InputField>("Email", canvas);
+        login.passwordInput = Add<InputField>("Password", canvas);
+        login.loginButton = Button("LoginButton", canvas, "app_login_button", login.Login);
     }
 
     static void AdsTest()

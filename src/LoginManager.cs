@@ -20,4 +20,13 @@ public class LoginManager : MonoBehaviour
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 	}
+
+	public void Logout()
+	{
+		APIBase.saveAppToken(null);
+		Analytics.Logout();
+		if (onLogout != null) {
+			onLogout();
+		}
+	}
 }

@@ -125,6 +125,39 @@ public class ApiTests
     }
 
     [Fact]
+    public void TheCoinsAlertOpensALoginThatSavesTheTokenAndSettingsLogsOut()
+    {
+        Game.Boot();
+        using var server = Game.StartServer();
+        Run(API.Register("Nora", "nora@example.com", "tide-77", null, r => { }));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Kits");
+        Game.Frames(2);
+        Host.Command("tap CoinsPackButton");
+        Host.Command("tap AlertYes");
+        Game.Frames(2);
+        Host.Command("type Email nora@example.com");
+        Host.Command("type Password wrong");
+        Host.Command("tap LoginButton");
+        Game.WaitFor(() => AlertManager.Instance.alert.activeSelf);
+        Assert.Equal("Login failed", AlertManager.Instance.titleLabel.text);
+        Assert.Null(APIBase.getAppToken());
+
+        Host.Command("tap AlertNo");
+        Host.Command("type Password tide-77");
+        string output = Game.Console(() => {
+            Host.Command("tap LoginButton");
+            Game.WaitFor(() => SceneNavigation.CurrentScene == "Kits");
+        });
+        Assert.Contains("ANALYTICS: login_with_mail", output);
+        Assert.True(LoginManager.Instance.IsLoggedIn);
+
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Settings");
+        Game.Frames(2);
+        Assert.Contains("ANALYTICS: logout", Game.Console(() => Host.Command("tap Logout")));
+        Assert.False(LoginManager.Instance.IsLoggedIn);
+    }
+
+    [Fact]
     public void AccountJobsRunAgainstTheBackend()
     {
         Game.Boot();

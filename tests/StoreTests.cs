@@ -6,8 +6,6 @@ using Xunit;
 
 public class StoreTests
 {
-    static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
     static void Open(string scene)
     {
         SceneManager.LoadScene(scene);
@@ -27,17 +25,11 @@ public class StoreTests
     }
 
     [Fact]
-    public void CoinsNeedALoginAndAPaidPackGivesTheCardsCoins()
+    public void APaidCoinsPackGivesTheCardsCoins()
     {
         Game.Boot();
         Open("Kits");
         Assert.Equal("$0.99", GameObject.Find("CoinsPackPrice").GetComponent<TMPro.TextMeshProUGUI>().text);
-        Host.Command("tap CoinsPackButton");
-        Assert.Equal("Log in", AlertManager.Instance.titleLabel.text);
-        Host.Command("tap AlertYes");
-        Game.Frames(1);
-        Assert.Equal("Login", Scene);
-
         APIBase.saveAppToken("token");
         Open("Kits");
         UnityPurchasing.ApproveNextPurchaseForTests();
