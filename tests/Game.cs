@@ -54,6 +54,8 @@ public static class Game
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        // The test host holds the few pool threads a small machine starts with; the replies need their own.
+        System.Threading.ThreadPool.SetMinThreads(16, 16);
         var server = BackendServer.Start(port);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
         return server;
