@@ -447,6 +447,7 @@ public static class Scenes
         };
         var banner = new GameObject("BannerManager").AddComponent<AdBannerManager>();
         banner.androidId = "ca-app-pub-3940256099942544/6300978111";
+        banner.ioId = "ca-app-pub-3940256099942544/2934735716";
         banner.autoLoad = banner.autoShow = true;
     }
 }

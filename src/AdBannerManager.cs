@@ -35,7 +35,7 @@ public class AdBannerManager : MonoBehaviour {
     // INICIO - LOAD BANNER INTERSTITIAL
     void loadBannerInterstitial()
     {
-        adUnitId = androidId;
+        adUnitId = (Application.platform == RuntimePlatform.IPhonePlayer) ? ioId : androidId;
         
         bannerInterstitial = new InterstitialAd(adUnitId);
         bannerInterstitial.OnAdClosed += HandleOnAdClosed;
@@ -68,7 +68,7 @@ public class AdBannerManager : MonoBehaviour {
     // INICIO - LOAD BANNER SMART
     void loadBannerBottom()
     {
-        adUnitId = androidId;
+        adUnitId = (Application.platform == RuntimePlatform.IPhonePlayer) ? ioId : androidId;
 
         bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
         bannerView.OnAdClosed += HandleOnAdClosed;

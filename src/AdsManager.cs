@@ -114,7 +114,7 @@ public class AdsManager : MonoBehaviour {
 		Instance = this;
 		DontDestroyOnLoad (gameObject);
 		if (forceDisableAds) { return; }
-		string appId = AndroidAppId;
+		string appId = AppId;
 		if (Application.platform == RuntimePlatform.Android) {
 			_currentConfig = AndroidConfig;
 		}
@@ -131,7 +131,7 @@ public class AdsManager : MonoBehaviour {
 	AdRequest CreateRequest()
 	{
 		var request = new AdRequest.Builder();
-		foreach (var id in AndroidTestDevices)
+		foreach (var id in (Application.platform == RuntimePlatform.IPhonePlayer) ? IOSTestDevices : AndroidTestDevices)
 		{
 			request.AddTestDevice(id);
 		}
@@ -251,7 +251,7 @@ public class AdsManager : MonoBehaviour {
 		_isBannerVisible = true;
 
 		if (banner == null) {
-			SetupBanner ();
+			if (CurrentConfig != null) { SetupBanner (); }
 		} else {
 			banner.Show ();
 		}
@@ -267,7 +267,9 @@ public class AdsManager : MonoBehaviour {
 
 		_isBannerVisible = false;
 
-		banner.Hide ();
+		if (banner != null) {
+			banner.Hide ();
+		}
 
 		if (onBannerHide != null) {
 			onBannerHide ();
@@ -276,7 +278,10 @@ public class AdsManager : MonoBehaviour {
 
 	public void ShowInterstitial(Action completion = null)
 	{
-		if (forceDisableAds || IAPManager.Instance.IsSubscribed) { return; }
+		if (forceDisableAds || IAPManager.Instance.IsSubscribed) {
+			if (completion != null) { completion (); }
+			return;
+		}
 
 		AudioManager.Instance.StopBackgroundMusic();
 
@@ -296,6 +301,12 @@ public class AdsManager : MonoBehaviour {
 				interstitial.Show ();
 			}
 		}
+		else
+		{
+			AudioManager.Instance.PlayBackgroundMusicIfNeeded();
+			_interstitialCompletion = null;
+			if (completion != null) { completion (); }
+		}
 	}
 
 	void ShowCustomInterstitial()
@@ -308,6 +319,7 @@ public class AdsManager : MonoBehaviour {
 	{
 		if(forceDisableAds)
         {
+			if (completion != null) { completion (null); }
 			return;
 		}
         
@@ -320,6 +332,12 @@ public class AdsManager : MonoBehaviour {
 			rewardedCount++;
 			showingRewarded = true;
 			rewarded.Show ();
+		}
+		else
+		{
+			AudioManager.Instance.PlayBackgroundMusicIfNeeded();
+			_rewardedCompletion = null;
+			if (completion != null) { completion (null); }
 		}
 	}
 	   
@@ -347,6 +365,7 @@ public class AdsManager : MonoBehaviour {
 		interstitial.OnAdLoaded -= OnInterstitialLoad;
 		interstitial.OnAdFailedToLoad -= OnInterstitialLoadFailed;
 		interstitial.OnAdClosed -= OnInterstitialClosed;
+		interstitial.Destroy ();
 		interstitial = null;
 	}
 
@@ -363,6 +382,7 @@ public class AdsManager : MonoBehaviour {
 
 	void DestroyRewarded()
 	{
+		rewarded.OnAdOpening -= OnRewardedOpenned;
 		rewarded.OnAdLoaded -= OnRewardedLoad;
 		rewarded.OnAdFailedToLoad -= OnRewardedLoadFailed;
 		rewarded.OnAdRewarded -= OnReward;

@@ -12,6 +12,7 @@ public static class Analytics {
 			new Parameter("kit_name", kit.Name),
 			new Parameter("success", (success) ? 1 : 0),
 			new Parameter("stars", stars),
+			new Parameter("coins", coins),
 			new Parameter("hits", hits),
 			new Parameter("continue", (continuing) ? 1 : 0),
 			new Parameter("specials", specials));

@@ -48,6 +48,11 @@ public class StoreTests
         Assert.Null(GameObject.Find("RemoveAds"));
         Assert.False(AdsManager.Instance.IsInterstitialReady);
         Assert.False(AdsManager.Instance.IsRewardedReady);
+        int completions = 0;
+        AdsManager.Instance.ShowInterstitial(() => completions++);
+        AdsManager.Instance.ShowRewarded(reward => completions += reward == null ? 1 : 0);
+        Assert.Equal(2, completions);
+        Assert.True(AudioManager.Instance.IsPlaying(AudioManager.BACKGROUND_TRACK));
 
         PlayerPrefs.SetInt("active_subscription", 0);
         Game.Restart();
@@ -80,7 +85,9 @@ public class StoreTests
     [Fact]
     public void EverySecondInterstitialOfADebugBuildIsTheCustomOne()
     {
-        Game.Boot();
+        Game.Reset();
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", "IPhonePlayer");
+        Assert.Contains("ADS: initialized ca-app-pub-3940256099942544~1458002511", Game.Console(Host.Boot));
         Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", "1");
         int completions = 0;
         AdsManager.Instance.ShowInterstitial(() => completions++);

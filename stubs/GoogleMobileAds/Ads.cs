@@ -89,6 +89,8 @@ namespace GoogleMobileAds.Api
             Open();
             Close();
         }
+
+        public void Destroy() { loaded = false; }
     }
 
     public class RewardBasedVideoAd : AdBase

@@ -263,10 +263,13 @@ namespace UnityEngine
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Engine.guiLabels.Add(text); }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         protected string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        // The Java references are the device's; there is none to release here.
+        public void Dispose() { }
 
         protected static string Describe(object[] args) { return string.Join(", ", args.Select(a => a is AndroidJavaObject o ? o.className : Convert.ToString(a))); }
 
