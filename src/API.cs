@@ -69,6 +69,7 @@ public class API : APIBase
 	    yield return request.SendWebRequest();
 
 	    result (request.responseCode == 200);
+	    request.Dispose ();
 	}
 
 	static IEnumerator GetPictureUpdateUrl(Action<PictureUpdateUrlResponse> result, Action<APIError> error = null)

@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 
 public class APIBase
 {
-	static List<UnityWebRequest> queue = new List<UnityWebRequest>();
+	static List<KeyValuePair<UnityWebRequest, Dictionary<string, string>>> queue = new List<KeyValuePair<UnityWebRequest, Dictionary<string, string>>>();
 
 	protected static string API_BASE_URL
 	{
@@ -89,6 +89,9 @@ public class APIBase
 	{
 		UnityWebRequest request = null;
 		for (int attempt = 0; attempt < (retry ? 2 : 1); attempt++) {
+			if (request != null) {
+				request.Dispose();
+			}
 			request = CreateRequest(url, form, headers, query, auth, bodyRaw);
 			yield return request.SendWebRequest();
 			if (IsSuccess(request)) {
@@ -101,31 +104,36 @@ public class APIBase
 			if (error != null) {
 				error(ReadError(request));
 			}
+			request.Dispose();
 			yield break;
 		}
 
 		if (result != null) {
 			result(typeof(T) == typeof(bool) ? (T)(object)true : JsonUtility.FromJson<T>(request.downloadHandler.text));
 		}
+		request.Dispose();
 	}
 
 	protected static IEnumerator BaseWWWEnqueue(string url, APIRequestForm form, Dictionary<string, string> headers, Dictionary<string, List<string>> query, bool auth)
 	{
-		queue.Add(CreateRequest(url, form, headers, query, auth, null));
+		queue.Add(new KeyValuePair<UnityWebRequest, Dictionary<string, string>>(CreateRequest(url, form, headers, query, auth, null), headers));
 
 		while (queue.Count > 0) {
 			var queued = queue[0];
 			queue.RemoveAt(0);
-			var request = CreateRequest(queued.url, null, null, null, false, queued.uploadHandler.data);
+			var request = CreateRequest(queued.Key.url, null, queued.Value, null, false, queued.Key.uploadHandler.data);
 			yield return request.SendWebRequest();
 			if (request.responseCode == 0) {
 				Debug.LogWarning("API QUEUE: request kept for the next call: " + request.error);
+				request.Dispose();
 				queue.Insert(0, queued);
 				yield break;
 			}
 			if (!IsSuccess(request)) {
 				Debug.LogWarning("API QUEUE: request refused with " + request.responseCode);
 			}
+			request.Dispose();
+			queued.Key.Dispose();
 		}
 	}
 
@@ -137,5 +145,6 @@ public class APIBase
 		}
 		yield return request.SendWebRequest();
 		result(IsSuccess(request));
+		request.Dispose();
 	}
 }

@@ -37,6 +37,7 @@ public class FilesManager : MonoBehaviour {
 
         if (!string.IsNullOrEmpty(www.error)) {
             Debug.LogError("Download failed: " + www.error);
+            www.Dispose();
             yield break;
         }
 
@@ -44,6 +45,7 @@ public class FilesManager : MonoBehaviour {
             Directory.CreateDirectory(kit.DataPath);
         }
         File.WriteAllBytes(kit.AssetBundlePath, www.bytes);
+        www.Dispose();
     }
 
     private void goToGame() {

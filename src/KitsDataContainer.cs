@@ -40,6 +40,8 @@ public class KitsDataContainer : MonoBehaviour {
 			return;
 		}
 
+		if (kit.ShouldDelete) return;
+
 		if (currentIndex == -1) {
 			Data.Kits.Add(kit);
 		} else {

@@ -111,13 +111,19 @@ public class RegisterController : MonoBehaviour
 
         // Get Texture
         Texture2D texture = www.texture;
+        www.Dispose();
         if(texture == null)
         {
             yield break;
         }
 
         // Resize
+        if(_picture != null)
+        {
+            Destroy(_picture);
+        }
         _picture = texture.ResizeAsRect(100);
+        Destroy(texture);
 
         // Create sprite from texture
         Rect rect = new Rect(0,0,_picture.width, _picture.height);

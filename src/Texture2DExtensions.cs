@@ -32,6 +32,7 @@ public static class Texture2DExtensions {
             int upscaledY = Mathf.FloorToInt(y * ratio);
             pixels[i] = asRect.GetPixel(upscaledX, upscaledY);
         }
+        Object.Destroy(asRect);
 
         newTexture.SetPixels(pixels);
         newTexture.Apply();

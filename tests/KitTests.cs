@@ -94,6 +94,8 @@ public class KitTests
         Game.WaitFor(() => KitsDataContainer.Instance.Data.Timestamp == 2);
         Assert.Equal(new[] { "1:Warm Up", "2:Overtake (Remix)", "3:Glow" }, SavedKits());
         Assert.Equal(3, Object.FindObjectsOfType<KitCard>().Length);
+        KitsDataContainer.Instance.ProcessKit(new Kit { Id = 4, ShouldDelete = true }, false);
+        Assert.Equal(3, SavedKits().Length);
 
         Assert.DoesNotContain("Glow", File.ReadAllText(Path.Combine(Application.persistentDataPath, "kits.dat")));
         KitsDataContainer.Instance.Load();

@@ -166,6 +166,8 @@ namespace UnityEngine
             var go = obj as GameObject;
             if (go == null)
             {
+                // An asset (a texture, a sprite): only marked destroyed.
+                if (!(obj is Component)) { obj.destroyed = true; return; }
                 var c = (Component)obj;
                 c.go.components.Remove(c);
                 DestroyComponent(c);

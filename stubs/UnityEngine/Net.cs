@@ -65,7 +65,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         Task<Response> task;
         public string url { get; private set; }
@@ -83,6 +83,9 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.Decode(bytes); } }
         public AudioClip GetAudioClip(bool threeD, bool stream) { return AudioClip.FromBytes(Path.GetFileNameWithoutExtension(url), bytes); }
+
+        // The downloaded data is released; reading it afterwards fails.
+        public void Dispose() { task = null; }
     }
 }
 
@@ -106,7 +109,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return task.IsCompleted; } }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         Dictionary<string, string> headers = new Dictionary<string, string>();
         public string url;
@@ -130,6 +133,13 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        // The handlers and their data are released; reading them afterwards fails.
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
