@@ -62,7 +62,10 @@ public static class Host
         string rest = parts.Length > 2 ? parts[2] : string.Empty;
         if (verb == "tap" || verb == "down" || verb == "up") arg = (arg + " " + rest).Trim();
         if (verb == "show") return Show();
-        if (verb == "wait") { Wait(Parse(arg)); return string.Empty; }
+        string number = verb == "wait" ? arg : rest;
+        float value = 0;
+        if ((verb == "wait" || verb == "slide" || verb == "scroll") && !float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return "Not a number: '" + number + "'.";
+        if (verb == "wait") { Wait(value); return string.Empty; }
         if (verb == "scene") { SceneManager.LoadScene(arg); Frame(); return string.Empty; }
         if (verb == "key")
         {
@@ -84,10 +87,10 @@ public static class Host
             case "down": Pointer(target, true); break;
             case "up": Pointer(target, false); break;
             case "type": target.GetComponent<InputField>().text = rest; break;
-            case "slide": target.GetComponent<Slider>().value = Parse(rest); break;
+            case "slide": target.GetComponent<Slider>().value = value; break;
             case "scroll":
                 var scroll = target.GetComponent<ScrollRect>();
-                scroll.content.anchoredPosition = new Vector2(0, Parse(rest));
+                scroll.content.anchoredPosition = new Vector2(0, value);
                 scroll.onValueChanged.Invoke(scroll.content.anchoredPosition);
                 break;
             default: return "Unknown command " + verb;
@@ -95,8 +98,6 @@ public static class Host
         Frame();
         return string.Empty;
     }
-
-    static float Parse(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
     static void Pointer(GameObject target, bool down)
     {

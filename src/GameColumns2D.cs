@@ -35,7 +35,7 @@ public class GameColumns2D : MonoBehaviour {
 		}
 
 		int totalSlots = channels + margins;
-	    var prefWidth = width / (totalSlots - 1);
+	    var prefWidth = width / Mathf.Max(totalSlots - 1, 1);
 	    var newScaleX = prefWidth / PadsManager.Instance.referencePadSize;
 
 	    childDistance = prefWidth;

@@ -21,6 +21,7 @@ public class ImageProgress : MonoBehaviour {
     public Sprite[] sequence = new Sprite[0];
 
     void UpdateImage() {
+        if (sequence.Length == 0) return;
         int index = Mathf.Clamp(progress, 0, sequence.Length - 1);
         Image image = GetComponent<Image>();
         image.sprite = sequence[index];

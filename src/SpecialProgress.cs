@@ -29,6 +29,7 @@ public class SpecialProgress : MonoBehaviour
     Action burnCompletion;
     bool isBurning;
     bool isBurningPaused;
+    const string tweenID = "SpecialProgress";
 
     [SerializeField]
     float hiddenOffset = 16f;
@@ -108,6 +109,7 @@ public class SpecialProgress : MonoBehaviour
     {
         AudioManager.Instance.ForcePlayEffect(AudioManager.SPECIAL, false, true);
         particles.Play();
+        DOTween.Kill(tweenID, true);
 
         isCompleted = false;
         burnSpeed = 1F / duration;
@@ -117,14 +119,14 @@ public class SpecialProgress : MonoBehaviour
 
     void SetProgressAnimated(float progress)
     {
-        const string tweenID = "SpecialProgress";
         float target = Mathf.Clamp(progress, 0F, 1F);
 
+        DOTween.Kill(tweenID);
         DOTween.To(
             () => this.progress,
             (val) => this.progress = val,
             target,
-            0.4F).SetEase(Ease.OutCubic);
+            0.4F).SetEase(Ease.OutCubic).SetId(tweenID);
     }
 
     void UpdateProgress()

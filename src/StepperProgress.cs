@@ -65,8 +65,8 @@ public class StepperProgress : MonoBehaviour {
 
         RectTransform rt = GetComponent<RectTransform>();
         float maxWidth = rt.rect.width;
-        float initialMarginNormalized = rightMargin / maxWidth;
-        float finalMarginNormalized = 1f - (leftMargin / maxWidth);
+        float initialMarginNormalized = leftMargin / maxWidth;
+        float finalMarginNormalized = 1f - (rightMargin / maxWidth);
         float normalizedProgress = Mathf.Lerp(initialMarginNormalized, finalMarginNormalized, progress);
 
         if (Application.isPlaying && animated) {

@@ -21,6 +21,7 @@ public class StartTests
         Host.Command("key Escape");
         Game.Frames(2);
         Assert.Equal("Menu", Scene);
+        Assert.Equal("Not a number: 'x'.", Host.Command("wait x"));
 
         SceneNavigation.Pop();
         Game.Frames(2);

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): tweens that move values over the engine's frames, sequences,
-// loops, eases, OnComplete, Kill, and the shortcuts the game calls (DOColor, DOFade, DOScale, DOAnchorPosY).
+// loops, eases, OnComplete, Kill (also by id), and the shortcuts the game calls (DOColor, DOFade, DOScale, DOAnchorPosY).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
         internal bool killed, inSequence;
+        internal object id;
 
         internal abstract void Goto(float time);
 
@@ -140,6 +141,16 @@ namespace DG.Tweening
         }
 
         internal static void KillAll() { tweens.Clear(); }
+
+        // complete: the tweens jump to their end first.
+        public static void Kill(object id, bool complete = false)
+        {
+            foreach (var tween in tweens.Where(t => Equals(t.id, id)))
+            {
+                if (complete && tween.loops >= 0) tween.Advance(tween.duration * tween.loops);
+                tween.killed = true;
+            }
+        }
     }
 
     public static class TweenSettingsExtensions
@@ -147,6 +158,7 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static Sequence Append(this Sequence s, Tween t) { s.Add(t, t.duration); return s; }
         public static Sequence AppendInterval(this Sequence s, float interval) { s.Add(null, interval); return s; }
     }
