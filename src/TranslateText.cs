@@ -41,17 +41,17 @@ public class TranslateText : MonoBehaviour
 
     void ApplyText(string text)
     {
-        Text text1 = GetComponent<Text>();
-        if (text1 != null)
+        Text uiText = GetComponent<Text>();
+        if (uiText != null)
         {
-            text1.text = text;
+            uiText.text = text;
             return;
         }
 
-        TMPro.TextMeshProUGUI text2 = GetComponent<TMPro.TextMeshProUGUI>();
-        if (text2 != null)
+        TMPro.TextMeshProUGUI textMesh = GetComponent<TMPro.TextMeshProUGUI>();
+        if (textMesh != null)
         {
-            text2.text = text;
+            textMesh.text = text;
             return;
         }
 
