@@ -22,8 +22,7 @@ public class GameColumns2D : MonoBehaviour {
 		var width = Mathf.Min(viewport.width, PadsManager.Instance.referencePadSize * 4);
 		var startPosition = Vector2.left * width * 0.5f;
 
-		int kitsCount = transform.childCount;
-		int channels = kitsCount;
+		int channels = transform.childCount;
 		int margins;
 
 		if (rightMargin && leftMargin) {

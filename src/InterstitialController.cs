@@ -32,7 +32,7 @@ public class InterstitialController : MonoBehaviour {
 
     public void Show() {
         OnShowAnimUpdate(0);
-        var tween = DOTween.To(() => 0f,
+        DOTween.To(() => 0f,
             val => OnShowAnimUpdate(val),
             1f, 0.4f)
             .SetEase(Ease.OutCubic);
@@ -46,7 +46,7 @@ public class InterstitialController : MonoBehaviour {
     }
 
     public void Hide() {
-        var tween = DOTween.To(() => 1f,
+        DOTween.To(() => 1f,
             val => OnShowAnimUpdate(val),
             0, 0.4f)
             .SetEase(Ease.OutCubic)

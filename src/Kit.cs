@@ -123,8 +123,7 @@ public class Kit
 
     public int Stars {
         get {
-            int ratio = Mathf.RoundToInt(Mathf.Lerp(0, 5, BestPerfectRatio));
-            return ratio;
+            return Mathf.RoundToInt(Mathf.Lerp(0, 5, BestPerfectRatio));
         }
     }
 

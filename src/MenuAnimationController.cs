@@ -23,8 +23,7 @@ public class MenuAnimationController : MonoBehaviour
 			return;
 		}
 		float absScrollY = Mathf.Clamp(scrollView.content.anchoredPosition.y, 0, 220);
-		float lerp = absScrollY/180;
-		scrollpos = lerp;
+		scrollpos = absScrollY/180;
 		anim["MenuQuandoScrolla"].time = scrollpos;
 	}
 }

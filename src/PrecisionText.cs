@@ -91,10 +91,9 @@ public class PrecisionText : MonoBehaviour
 
     void PrepareForShow(int columnIndex, TweenCallback completion)
     {
-        Transform[] transArray = FeedbackManager.Instance.Columns;
-        var column = transArray[columnIndex];
+        var column = FeedbackManager.Instance.Columns[columnIndex];
 
-        transform.localPosition = column.transform.localPosition;
+        transform.localPosition = column.localPosition;
         onShowFinishCallback += completion;
     }
 

@@ -18,7 +18,7 @@ public class StepperProgress : MonoBehaviour {
     private int _oldEnabledCount = -1;
     private float progress {
         get {
-            return (float) enabledCount / (float) total;
+            return (float) enabledCount / total;
         }
     }
 
