@@ -185,11 +185,10 @@ public class API : APIBase
 						.Select( x => new Kit (x) { IsPurchasedRemote = res.purchases.Contains(x.id) } )
 						.OrderBy (x => x.Order);
 					
-					var getkitdata = new GetKitsData (){ 
+					result(new GetKitsData (){ 
 						kits = kits.ToArray(),
 						timestamp = res.timestamp
-					};
-					result(getkitdata);
+					});
 				}, 
 			error: error
 		);

@@ -9,8 +9,7 @@ public static class Texture2DExtensions {
         for (int i = 0; i < size * size; i ++) {
             int x = startX + i % size;
             int y = startY + i / size;
-            var color = texture.GetPixel(x, y);
-            pixels[i] = color;
+            pixels[i] = texture.GetPixel(x, y);
         }
 
         var newTexture = new Texture2D(size, size);
